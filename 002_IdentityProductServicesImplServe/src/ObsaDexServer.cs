@@ -20,7 +20,7 @@ namespace Identity.Product.Services.Impl.ServerAccess
     internal sealed class ObsaDexServer : IServerAccess
     {
         private const string _oAuthVersionPath = "/OAuth/2/31/";
-        private const string _redirectUri = "http://www.redirect-host.example/";
+        private const string _redirectUri = "http://www.identity-product-sdk-win.foo/";
         private OAuth2Credentials _oauthCredentials;
 
         public void Init(OAuth2Credentials credentials)
