@@ -1,11 +1,13 @@
 namespace Identity.Product.Services.Model
 {
     using System;
+    using ObsaDex.CloudServices.Api.OAuth;
+    using SharedLibrary.Product.Services.Model;
 
     /// <summary>
-    /// The token a product holds for its signed-in user.
+    /// The token a product holds for its signed-in user; the library's controllers take it as IToken.
     /// </summary>
-    public class Token
+    public class Token : IToken
     {
         public string AccessToken { get; set; }
         public string RefreshToken { get; set; }
@@ -29,6 +31,21 @@ namespace Identity.Product.Services.Model
             TokenType = other.TokenType;
             ObsaDexId = other.ObsaDexId;
             IsActivated = other.IsActivated;
+        }
+
+        public ObsaDexAccessToken ToObsaDexAccessToken()
+        {
+            return new ObsaDexAccessToken
+            {
+                AccessToken = AccessToken,
+                RefreshToken = RefreshToken,
+                CreationTime = CreationTime,
+                ExpiresIn = ExpiresIn,
+                Scope = Scope,
+                TokenType = TokenType,
+                ObsadexId = ObsaDexId,
+                IsActivated = IsActivated ? "true" : "false"
+            };
         }
     }
 }

@@ -17,18 +17,7 @@ namespace Identity.Product.Services.Impl.ServerAccess
 
         public static ObsaDexAccessToken ObsaDexAccessToken(UserProfile profile)
         {
-            var token = profile.Token;
-            return new ObsaDexAccessToken
-            {
-                AccessToken = token.AccessToken,
-                RefreshToken = token.RefreshToken,
-                CreationTime = token.CreationTime,
-                ExpiresIn = token.ExpiresIn,
-                Scope = token.Scope,
-                TokenType = token.TokenType,
-                ObsadexId = token.ObsaDexId,
-                IsActivated = token.IsActivated.ToString()
-            };
+            return profile.Token.ToObsaDexAccessToken();
         }
 
         public static IOauth2AccessTokenProvider AccessTokenProvider(ObsaDexAccessToken token, OAuth2Credentials credentials)

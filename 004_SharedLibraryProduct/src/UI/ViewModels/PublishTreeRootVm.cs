@@ -17,7 +17,7 @@ namespace SharedLibrary.Product.UI.ViewModels
 		private readonly IUiConfiguration _uiConfiguration;
 
 		public PublishTreeRootVm(ILibraryClient servicesProvider, Destination destination, IUiConfiguration uiConfiguration)
-			: base(destination)
+			: base(destination, null)
 		{
 			_servicesProvider = servicesProvider;
 			_uiConfiguration = uiConfiguration;
@@ -48,7 +48,7 @@ namespace SharedLibrary.Product.UI.ViewModels
 			PublishSummaries publishSummaries = _servicesProvider.ListPublishes(Destination);
 			foreach (PublishSummary child in publishSummaries.Publishes)
 			{
-				if (child.PublishType == PublishType.Directory)
+				if (child.PublishType == PublishType.Folder)
 					childList.Add(new FolderPublishVm(_servicesProvider, Destination, child, this, _uiConfiguration));
 				else
 				{
@@ -66,8 +66,8 @@ namespace SharedLibrary.Product.UI.ViewModels
 				}
 			}
 			
-			// Children are added in SortingName order, so folders and files interleave rather than
-			// grouping.
+			// Children are added in SortingName order, which puts folders first and then orders each
+			// group by name.
 			foreach(var child in childList.OrderBy(x => x.SortingName))
 				Children.Add(child);
 		}

@@ -3,7 +3,7 @@ namespace Identity.Product.UI.Impl
    static class Constants
    {
       /// <summary>
-      /// Initial window size in pixels. WindowWidth and WindowHeight report these minus 1.
+      /// Initial window size in pixels.
       /// </summary>
       public const int DefaultSignInWindowWidth = 430;
       public const int DefaultSignInWindowHeight = 530;

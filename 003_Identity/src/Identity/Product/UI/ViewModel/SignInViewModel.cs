@@ -401,16 +401,11 @@ namespace Identity.Product.UI.ViewModel
          }
       }
 
-      /// <summary>
-      /// The getter reports one less than the stored value, while the setter stores the value as
-      /// given. Reading and then writing back shrinks the window by 1 each time: for example, a
-      /// default of 430 reads as 429.
-      /// </summary>
       public int WindowWidth
       {
          get
          {
-            return _windowWidth - 1;
+            return _windowWidth;
          }
          set
          {
@@ -425,14 +420,11 @@ namespace Identity.Product.UI.ViewModel
          }
       }
 
-      /// <summary>
-      /// Same off-by-one as WindowWidth: a default of 530 reads as 529.
-      /// </summary>
       public int WindowHeight
       {
          get
          {
-            return _windowHeight - 1;
+            return _windowHeight;
          }
          set
          {

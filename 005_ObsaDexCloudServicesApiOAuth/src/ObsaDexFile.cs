@@ -1,0 +1,10 @@
+namespace ObsaDex.CloudServices.Api
+{
+    /// <summary>A file held in the cloud's storage, ready to be put into a destination.</summary>
+    public class ObsaDexFile
+    {
+        public string FileId { get; set; }
+        public string FileName { get; set; }
+        public long Size { get; set; }
+    }
+}

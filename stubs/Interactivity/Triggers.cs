@@ -1,0 +1,187 @@
+// Replaces the Blend SDK interactivity assembly (System.Windows.Interactivity), which is not
+// served: triggers attached through Interaction.Triggers, and the actions they invoke.
+using System.Reflection;
+using System.Windows.Markup;
+
+namespace System.Windows.Interactivity
+{
+    [ContentProperty("Actions")]
+    public abstract class TriggerBase : Freezable, IAttachedObject
+    {
+        private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty ActionsProperty = ActionsPropertyKey.DependencyProperty;
+
+        internal TriggerBase()
+        {
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
+        }
+
+        public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
+
+        protected DependencyObject AssociatedObject { get; private set; }
+
+        DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
+
+        public void Attach(DependencyObject dependencyObject)
+        {
+            AssociatedObject = dependencyObject;
+            Actions.Attach(dependencyObject);
+            OnAttached();
+        }
+
+        public void Detach()
+        {
+            OnDetaching();
+            Actions.Detach();
+            AssociatedObject = null;
+        }
+
+        protected virtual void OnAttached()
+        {
+        }
+
+        protected virtual void OnDetaching()
+        {
+        }
+
+        protected void InvokeActions(object parameter)
+        {
+            foreach (var action in Actions)
+            {
+                action.CallInvoke(parameter);
+            }
+        }
+
+        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+    }
+
+    /// <summary>
+    /// Invokes its actions each time the event named EventName is raised on SourceObject, or on
+    /// the associated object while no SourceObject is set.
+    /// </summary>
+    public class EventTrigger : TriggerBase
+    {
+        public static readonly DependencyProperty SourceObjectProperty = DependencyProperty.Register("SourceObject", typeof(object), typeof(EventTrigger), new PropertyMetadata(null, (d, e) => ((EventTrigger)d).HookEvent()));
+
+        private static readonly MethodInfo OnEventMethod = typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        private string _eventName = "Loaded";
+        private object _hookedSource;
+        private EventInfo _hookedEvent;
+        private Delegate _handler;
+
+        public object SourceObject
+        {
+            get { return GetValue(SourceObjectProperty); }
+            set { SetValue(SourceObjectProperty, value); }
+        }
+
+        public string EventName
+        {
+            get
+            {
+                return _eventName;
+            }
+
+            set
+            {
+                _eventName = value;
+                HookEvent();
+            }
+        }
+
+        protected override void OnAttached()
+        {
+            HookEvent();
+        }
+
+        protected override void OnDetaching()
+        {
+            UnhookEvent();
+        }
+
+        private void HookEvent()
+        {
+            UnhookEvent();
+            var source = SourceObject ?? AssociatedObject;
+            if (source == null || AssociatedObject == null || string.IsNullOrEmpty(EventName))
+            {
+                return;
+            }
+
+            var eventInfo = source.GetType().GetEvent(EventName);
+            if (eventInfo == null)
+            {
+                throw new ArgumentException(string.Format("{0} has no event {1}.", source.GetType().Name, EventName));
+            }
+
+            _handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, OnEventMethod);
+            eventInfo.AddEventHandler(source, _handler);
+            _hookedSource = source;
+            _hookedEvent = eventInfo;
+        }
+
+        private void UnhookEvent()
+        {
+            if (_hookedEvent != null)
+            {
+                _hookedEvent.RemoveEventHandler(_hookedSource, _handler);
+            }
+
+            _hookedSource = null;
+            _hookedEvent = null;
+            _handler = null;
+        }
+
+        private void OnEvent(object sender, EventArgs eventArgs)
+        {
+            InvokeActions(eventArgs);
+        }
+    }
+
+    public abstract class TriggerAction : Freezable, IAttachedObject
+    {
+        internal TriggerAction()
+        {
+        }
+
+        protected DependencyObject AssociatedObject { get; private set; }
+
+        DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
+
+        public void Attach(DependencyObject dependencyObject)
+        {
+            AssociatedObject = dependencyObject;
+            OnAttached();
+        }
+
+        public void Detach()
+        {
+            OnDetaching();
+            AssociatedObject = null;
+        }
+
+        protected virtual void OnAttached()
+        {
+        }
+
+        protected virtual void OnDetaching()
+        {
+        }
+
+        protected abstract void Invoke(object parameter);
+
+        internal void CallInvoke(object parameter)
+        {
+            Invoke(parameter);
+        }
+
+        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+    }
+
+    public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
+    {
+        protected new T AssociatedObject => (T)base.AssociatedObject;
+    }
+}
