@@ -85,9 +85,9 @@ namespace Dropbox
                     ShowOrWaitForErrorMessageBox();
                     if (_shouldRetry)
                     {
-                        // The loop's ++i runs next, so a retry resumes at i = 1 and allows four
-                        // more attempts.
-                        i = 0; // reset loop counter
+                        // The loop's ++i runs next, so a retry resumes at i = 0 and allows
+                        // MaxRetries more attempts.
+                        i = -1; // reset loop counter
                     }
                     else
                     {
