@@ -2,9 +2,12 @@
 // served: a behavior attached to an element through Interaction.Behaviors.
 namespace System.Windows.Interactivity
 {
-    public abstract class Behavior : Freezable, IAttachedObject
+    /// <summary>
+    /// What behaviors, triggers and actions share: the element they are attached to.
+    /// </summary>
+    public abstract class AttachedObjectBase : Freezable, IAttachedObject
     {
-        internal Behavior()
+        internal AttachedObjectBase()
         {
         }
 
@@ -15,13 +18,20 @@ namespace System.Windows.Interactivity
         public void Attach(DependencyObject dependencyObject)
         {
             AssociatedObject = dependencyObject;
+            AttachParts(dependencyObject);
             OnAttached();
         }
 
         public void Detach()
         {
             OnDetaching();
+            AttachParts(null);
             AssociatedObject = null;
+        }
+
+        /// <summary>Attaches what the object holds to the element, or detaches it for null.</summary>
+        internal virtual void AttachParts(DependencyObject dependencyObject)
+        {
         }
 
         protected virtual void OnAttached()
@@ -33,6 +43,13 @@ namespace System.Windows.Interactivity
         }
 
         protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
+    }
+
+    public abstract class Behavior : AttachedObjectBase
+    {
+        internal Behavior()
+        {
+        }
     }
 
     public abstract class Behavior<T> : Behavior where T : DependencyObject

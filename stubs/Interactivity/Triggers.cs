@@ -6,7 +6,7 @@ using System.Windows.Markup;
 namespace System.Windows.Interactivity
 {
     [ContentProperty("Actions")]
-    public abstract class TriggerBase : Freezable, IAttachedObject
+    public abstract class TriggerBase : AttachedObjectBase
     {
         private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly("Actions", typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
 
@@ -19,30 +19,16 @@ namespace System.Windows.Interactivity
 
         public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsProperty);
 
-        protected DependencyObject AssociatedObject { get; private set; }
-
-        DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
+        internal override void AttachParts(DependencyObject dependencyObject)
         {
-            AssociatedObject = dependencyObject;
-            Actions.Attach(dependencyObject);
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            Actions.Detach();
-            AssociatedObject = null;
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
-        {
+            if (dependencyObject == null)
+            {
+                Actions.Detach();
+            }
+            else
+            {
+                Actions.Attach(dependencyObject);
+            }
         }
 
         protected void InvokeActions(object parameter)
@@ -52,8 +38,6 @@ namespace System.Windows.Interactivity
                 action.CallInvoke(parameter);
             }
         }
-
-        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
     }
 
     /// <summary>
@@ -140,33 +124,9 @@ namespace System.Windows.Interactivity
         }
     }
 
-    public abstract class TriggerAction : Freezable, IAttachedObject
+    public abstract class TriggerAction : AttachedObjectBase
     {
         internal TriggerAction()
-        {
-        }
-
-        protected DependencyObject AssociatedObject { get; private set; }
-
-        DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
-
-        protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
 
@@ -176,8 +136,6 @@ namespace System.Windows.Interactivity
         {
             Invoke(parameter);
         }
-
-        protected override Freezable CreateInstanceCore() => (Freezable)Activator.CreateInstance(GetType());
     }
 
     public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
