@@ -4,7 +4,5 @@ namespace ObsaDex.CloudServices.Api
     public class ObsaDexFile
     {
         public string FileId { get; set; }
-        public string FileName { get; set; }
-        public long Size { get; set; }
     }
 }

@@ -45,9 +45,10 @@ namespace SharedLibraryExample
             if (share.SelectShareLocation(IntPtr.Zero, ui) && share.CheckTargetPath(file, ui.Location))
             {
                 share.ShareFileToLocation(file, ui.Location, ui);
-                ui.WaitFor(true);
+                ui.WaitFor(ui.ShareStarted);
             }
-            ui.WaitFor(share.ShareFileToLocation(IntPtr.Zero, ui, ui.Location == null ? null : ui.Location.DestinationId, file));
+            share.ShareFileToLocation(IntPtr.Zero, ui, ui.Location == null ? null : ui.Location.DestinationId, file);
+            ui.WaitFor(ui.ShareStarted);
         }
 
         /// <summary>Signs in as SignInExample does: the code from the sign-in page's redirect, exchanged for a token.</summary>
@@ -82,6 +83,9 @@ namespace SharedLibraryExample
 
             public IUploadLocation Location { get; private set; }
 
+            /// <summary>Set by OnShareStarted until the share ends: a share that never starts calls nothing back.</summary>
+            public bool ShareStarted { get; private set; }
+
             /// <summary>A transfer ends through the dispatcher, so it is kept running until a callback ends it.</summary>
             public void WaitFor(bool started)
             {
@@ -114,7 +118,11 @@ namespace SharedLibraryExample
                 Report("Share location: destination " + uploadLocation.DestinationId + ", folder '" + uploadLocation.TargetFolderName + "'", uploadLocation.TargetFileName);
             }
 
-            public void OnShareStarted(string targetFileName) => Report("Share started", targetFileName);
+            public void OnShareStarted(string targetFileName)
+            {
+                ShareStarted = true;
+                Report("Share started", targetFileName);
+            }
 
             public void OnShareProgressChanged(string targetFileName, int progressPercentage) => Report("Share " + progressPercentage + "%", targetFileName);
 
@@ -127,6 +135,7 @@ namespace SharedLibraryExample
             private void End(string what, string fileName)
             {
                 Report(what, fileName);
+                ShareStarted = false;
                 _transfer.Continue = false;
             }
         }

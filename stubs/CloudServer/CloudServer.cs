@@ -46,6 +46,7 @@ namespace CloudServer
         public const string ClientSecret = "frontend-secret";
         private const string OAuthPath = "/OAuth/2/31/";
         private const int SingleUseLifetime = 300;
+        private const int AccessTokenLifetime = 3600;
         private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private readonly Dictionary<string, Grant> _codes = new Dictionary<string, Grant>();
@@ -57,7 +58,6 @@ namespace CloudServer
         {
             BaseUri = new Uri(string.Format("http://127.0.0.1:{0}/", port));
             _listener.Prefixes.Add(BaseUri.AbsoluteUri);
-            AccessTokenLifetime = 3600;
             Users = new List<CloudUser>
             {
                 new CloudUser
@@ -72,9 +72,6 @@ namespace CloudServer
         public Uri BaseUri { get; private set; }
 
         public List<CloudUser> Users { get; private set; }
-
-        /// <summary>Seconds an access token lives; refresh tokens live a day.</summary>
-        public int AccessTokenLifetime { get; set; }
 
         public void Start()
         {
@@ -135,7 +132,15 @@ namespace CloudServer
             }
             catch (Exception e)
             {
-                Reply(context, 500, new { error = e.Message });
+                try
+                {
+                    Reply(context, 500, new { error = e.Message });
+                }
+                catch (Exception)
+                {
+                    // The connection is gone (a cancelled transfer) or the listener answered itself.
+                    context.Response.Abort();
+                }
             }
             finally
             {

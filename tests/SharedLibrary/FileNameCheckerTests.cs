@@ -33,7 +33,7 @@ namespace FrontEnd.Tests.SharedLibrary
             var client = StandInLibrary.Client();
             var destination = StandInLibrary.AddDestination("Drive");
             var folderId = client.ListPublishes(destination).Publishes[0].PublishId;
-            StandInLibrary.Publish(client, destination, null, "Clip.MP4", new byte[] { 1 });
+            StandInLibrary.Publish(client, destination, Guid.Empty.ToString(), "Clip.MP4", new byte[] { 1 });
 
             // The check FileNameChecker runs before it prompts for an overwrite.
             var exists = typeof(FileNameChecker).GetMethod("DoesFileExistAtDestination", BindingFlags.NonPublic | BindingFlags.Static, null,

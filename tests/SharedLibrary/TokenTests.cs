@@ -27,6 +27,7 @@ namespace FrontEnd.Tests.SharedLibrary
             Assert.True(bool.Parse(converted.IsActivated));
             Assert.NotNull(new LibraryClient(configuration, converted).GetUserDestinations(DestinationAction.List));
 
+            ((Token)token).AccessToken = "refused";
             ((Token)token).CreationTime = DateTime.UtcNow.AddSeconds(-issued.ExpiresIn - 1);
             Assert.NotNull(new LibraryClient(configuration, token.ToObsaDexAccessToken()).GetUserDestinations(DestinationAction.List));
         }

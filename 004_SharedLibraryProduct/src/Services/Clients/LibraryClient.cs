@@ -102,11 +102,9 @@ namespace SharedLibrary.Product.Services.Clients
             return Send<PublishSummaries>(HttpMethod.Get, "Destinations/" + destination.DestinationId + "/Publishes");
         }
 
-        /// <summary>A folder whose PublishId is null, empty or Guid.Empty is the destination's root.</summary>
         public PublishSummaries ListNestedPublishes(Destination destination, PublishSummary folder)
         {
-            Guid id;
-            if (string.IsNullOrEmpty(folder.PublishId) || (Guid.TryParse(folder.PublishId, out id) && id == Guid.Empty))
+            if (IsRoot(folder.PublishId))
             {
                 return ListPublishes(destination);
             }
@@ -135,10 +133,17 @@ namespace SharedLibrary.Product.Services.Clients
             }
         }
 
-        /// <summary>Starts the job that puts a stored file into the destination, in a folder when publishId is given.</summary>
+        /// <summary>Starts the job that puts a stored file into the destination, in a folder when publishId names one.</summary>
         public CreateJobResponse PutFileInDestination(ObsaDexFile file, string destinationId, string publishId = null)
         {
-            return Send<CreateJobResponse>(HttpMethod.Post, "Destinations/" + destinationId + "/Jobs?fileId=" + file.FileId + "&folder=" + publishId);
+            return Send<CreateJobResponse>(HttpMethod.Post, "Destinations/" + destinationId + "/Jobs?fileId=" + file.FileId + "&folder=" + (IsRoot(publishId) ? null : publishId));
+        }
+
+        /// <summary>A folder whose PublishId is null, empty or Guid.Empty is the destination's root.</summary>
+        private static bool IsRoot(string publishId)
+        {
+            Guid id;
+            return string.IsNullOrEmpty(publishId) || (Guid.TryParse(publishId, out id) && id == Guid.Empty);
         }
 
         public JobUpdate GetJobUpdate(CreateJobResponse job)

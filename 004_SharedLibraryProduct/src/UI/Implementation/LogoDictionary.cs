@@ -15,11 +15,5 @@ namespace SharedLibrary.Product.UI.Implementation
         {
             Logos[name] = new BitmapImage(logoUri);
         }
-
-        public static ImageSource GetLogo(string name)
-        {
-            ImageSource logo;
-            return Logos.TryGetValue(name, out logo) ? logo : null;
-        }
     }
 }

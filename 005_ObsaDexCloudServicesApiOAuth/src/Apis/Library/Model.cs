@@ -74,7 +74,6 @@ namespace ObsaDex.CloudServices.Api.Apis.Library.Model
     /// <summary>A job's state; DestinationId and PublishId name the publish once it is Done.</summary>
     public class JobUpdate
     {
-        public string JobId { get; set; }
         public JobStatus JobStatus { get; set; }
         public int PercentComplete { get; set; }
         public string DestinationId { get; set; }
