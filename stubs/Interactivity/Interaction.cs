@@ -53,17 +53,7 @@ namespace System.Windows.Interactivity
 
         private static void OnCollectionChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            var oldCollection = args.OldValue as IAttachedObject;
-            if (oldCollection != null)
-            {
-                oldCollection.Detach();
-            }
-
-            var newCollection = args.NewValue as IAttachedObject;
-            if (newCollection != null)
-            {
-                newCollection.Attach(obj);
-            }
+            ((IAttachedObject)args.NewValue).Attach(obj);
         }
     }
 
@@ -101,20 +91,7 @@ namespace System.Windows.Interactivity
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (AssociatedObject == null)
-            {
-                return;
-            }
-
-            if (e.OldItems != null)
-            {
-                foreach (T item in e.OldItems)
-                {
-                    item.Detach();
-                }
-            }
-
-            if (e.NewItems != null)
+            if (AssociatedObject != null && e.NewItems != null)
             {
                 foreach (T item in e.NewItems)
                 {

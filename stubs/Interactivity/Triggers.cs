@@ -42,7 +42,7 @@ namespace System.Windows.Interactivity
 
     /// <summary>
     /// Invokes its actions each time the event named EventName is raised on SourceObject, or on
-    /// the associated object while no SourceObject is set.
+    /// the associated object when SourceObject has no value set at all.
     /// </summary>
     public class EventTrigger : TriggerBase
     {
@@ -50,7 +50,7 @@ namespace System.Windows.Interactivity
 
         private static readonly MethodInfo OnEventMethod = typeof(EventTrigger).GetMethod("OnEvent", BindingFlags.NonPublic | BindingFlags.Instance);
 
-        private string _eventName = "Loaded";
+        private string _eventName;
         private object _hookedSource;
         private EventInfo _hookedEvent;
         private Delegate _handler;
@@ -88,7 +88,8 @@ namespace System.Windows.Interactivity
         private void HookEvent()
         {
             UnhookEvent();
-            var source = SourceObject ?? AssociatedObject;
+            // A SourceObject binding still pending gives null: the change callback hooks it later.
+            var source = ReadLocalValue(SourceObjectProperty) == DependencyProperty.UnsetValue ? AssociatedObject : SourceObject;
             if (source == null || AssociatedObject == null || string.IsNullOrEmpty(EventName))
             {
                 return;

@@ -6,12 +6,12 @@ namespace SharedLibrary.Product.UI.AttachedBehaviors
     using System.Windows.Interactivity;
 
     /// <summary>
-    /// Copies SourceUri into the browser's Source once, on Loaded, because WebBrowser.Source is not
-    /// a bindable dependency property.
+    /// Copies SourceUri into the browser's Source on Loaded and on each later change, because
+    /// WebBrowser.Source is not a bindable dependency property.
     /// </summary>
     public class SetSourceWebBrowserBehavior : Behavior<WebBrowser>
     {
-        public static readonly DependencyProperty SourceUriProperty = DependencyProperty.Register("SourceUri", typeof(Uri), typeof(SetSourceWebBrowserBehavior), new PropertyMetadata(null));
+        public static readonly DependencyProperty SourceUriProperty = DependencyProperty.Register("SourceUri", typeof(Uri), typeof(SetSourceWebBrowserBehavior), new PropertyMetadata(null, OnSourceUriChanged));
 
         public Uri SourceUri
         {
@@ -46,9 +46,16 @@ namespace SharedLibrary.Product.UI.AttachedBehaviors
                 return;
             }
 
-            // Later changes to SourceUri are not pushed to the browser, since this runs only on
-            // Loaded.
             webBrowser.Source = SourceUri;
+        }
+
+        private static void OnSourceUriChanged(DependencyObject behavior, DependencyPropertyChangedEventArgs eventArgs)
+        {
+            var webBrowser = ((SetSourceWebBrowserBehavior)behavior).AssociatedObject;
+            if (webBrowser != null && webBrowser.IsLoaded)
+            {
+                webBrowser.Source = (Uri)eventArgs.NewValue;
+            }
         }
     }
 }
