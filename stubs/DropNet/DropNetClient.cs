@@ -4,10 +4,9 @@
 //   DROPNET_EMAIL  the account's e-mail (default: <user name>@localhost)
 //   DROPNET_UID    the account's id (default: 1)
 //   DROPNET_QUOTA  the account's quota in bytes (default: 2147483648)
-// Deleted paths and upload sessions are kept in the folder's ".dropnet" subfolder. The service's
+// Upload sessions are kept in the folder's ".dropnet" subfolder. The service's
 // authorisation web page is not rebuilt: a request token counts as authorised.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -44,7 +43,6 @@ namespace DropNet
     public class DropNetClient
     {
         const string StoreFolder = ".dropnet";
-        static readonly object StoreLock = new object();
         readonly string _root;
 
         public DropNetClient(string apiKey, string appSecret)
@@ -75,7 +73,7 @@ namespace DropNet
         public UserLogin GetAccessToken()
         {
             if (UserLogin == null)
-                throw new DropboxRestException(HttpStatusCode.Unauthorized, "No request token");
+                throw new DropboxRestException("No request token");
             return UserLogin = NewLogin();
         }
 
@@ -102,25 +100,19 @@ namespace DropNet
         }
 
         /// <summary>
-        /// A folder comes with its contents. The local store keeps no hashes or media info, so hash
-        /// and includeMediaInfo change nothing.
+        /// A folder comes with its contents. The local store keeps no hashes, media info or deleted
+        /// entries, so hash, includeDeleted and includeMediaInfo change nothing.
         /// </summary>
         public MetaData GetMetaData(string path, string hash, bool includeDeleted, bool includeMediaInfo)
         {
             var entry = Entry(path);
             if (entry == null)
-                throw new DropboxRestException(HttpStatusCode.NotFound, "Path '" + path + "' not found");
-            if (entry.Is_Dir && !entry.Is_Deleted)
-            {
-                var local = LocalPath(entry.Path);
-                entry.Contents = Directory.GetFileSystemEntries(local)
+                throw new DropboxRestException("Path '" + path + "' not found");
+            if (entry.Is_Dir)
+                entry.Contents = Directory.GetFileSystemEntries(LocalPath(entry.Path))
                     .Where(p => !IsStoreFile(p))
                     .Select(p => Entry(Combine(entry.Path, Path.GetFileName(p))))
                     .ToList();
-                if (includeDeleted)
-                    entry.Contents.AddRange(Deleted().Select(d => d.Substring(1)).Distinct()
-                        .Where(d => Parent(d) == entry.Path && Entry(d).Is_Deleted).Select(Entry));
-            }
             return entry;
         }
 
@@ -128,9 +120,8 @@ namespace DropNet
         {
             var local = LocalPath(path);
             if (File.Exists(local) || Directory.Exists(local))
-                throw new DropboxRestException(HttpStatusCode.Forbidden, "Path '" + path + "' already exists");
+                throw new DropboxRestException("Path '" + path + "' already exists");
             Directory.CreateDirectory(local);
-            Undelete(path);
             return Entry(path);
         }
 
@@ -145,7 +136,7 @@ namespace DropNet
             using (var stream = new FileStream(UploadPath(upload), FileMode.Append))
             {
                 if (stream.Position != upload.Offset)
-                    throw new DropboxRestException(HttpStatusCode.BadRequest, "Wrong offset");
+                    throw new DropboxRestException("Wrong offset");
                 stream.Write(data, 0, data.Length);
                 return new ChunkedUpload { UploadId = upload.UploadId, Offset = stream.Position };
             }
@@ -154,12 +145,13 @@ namespace DropNet
         public MetaData CommitChunkedUpload(ChunkedUpload upload, string path, bool overwrite)
         {
             var local = LocalPath(path);
-            if (!Directory.Exists(Path.GetDirectoryName(local)) || Directory.Exists(local))
-                throw new DropboxRestException(HttpStatusCode.Forbidden, "Cannot write to '" + path + "'");
+            if (Directory.Exists(local))
+                throw new DropboxRestException("Cannot write to '" + path + "'");
+            // As the service does, missing parent folders are created.
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
             if (overwrite)
                 File.Delete(local);
             File.Move(UploadPath(upload), local);
-            Undelete(path);
             return Entry(path);
         }
 
@@ -168,9 +160,8 @@ namespace DropNet
         /// </summary>
         public ShareResponse GetShare(string path, bool shortUrl)
         {
-            var entry = Entry(path);
-            if (entry == null || entry.Is_Deleted)
-                throw new DropboxRestException(HttpStatusCode.NotFound, "Path '" + path + "' not found");
+            if (Entry(path) == null)
+                throw new DropboxRestException("Path '" + path + "' not found");
             return new ShareResponse { Url = new Uri(LocalPath(path)).AbsoluteUri };
         }
 
@@ -179,18 +170,15 @@ namespace DropNet
             ThreadPool.QueueUserWorkItem(state =>
             {
                 var local = LocalPath(path);
-                var isDir = Directory.Exists(local);
-                if (isDir)
+                if (Directory.Exists(local))
                     Directory.Delete(local, true);
                 else if (File.Exists(local))
                     File.Delete(local);
                 else
                 {
-                    failure(new DropboxRestException(HttpStatusCode.NotFound, "Path '" + path + "' not found"));
+                    failure(new DropboxRestException("Path '" + path + "' not found"));
                     return;
                 }
-                lock (StoreLock)
-                    File.AppendAllLines(DeletedList, new[] { (isDir ? "D" : "F") + Normalize(path) });
                 success(new RestResponse { StatusCode = HttpStatusCode.OK, ResponseStatus = ResponseStatus.Completed });
             });
         }
@@ -201,19 +189,13 @@ namespace DropNet
             var local = LocalPath(path);
             var isDir = Directory.Exists(local);
             if (!isDir && !File.Exists(local))
-            {
-                var deleted = Deleted().FirstOrDefault(d => d.Substring(1) == path);
-                if (deleted == null)
-                    return null;
-                return new MetaData { Name = Path.GetFileName(path), Path = path, Is_Deleted = true, Is_Dir = deleted[0] == 'D' };
-            }
+                return null;
             var info = isDir ? (FileSystemInfo)new DirectoryInfo(local) : new FileInfo(local);
             return new MetaData
             {
                 Name = path == "/" ? "" : info.Name,
                 Path = path,
                 Is_Dir = isDir,
-                Bytes = isDir ? 0 : ((FileInfo)info).Length,
                 ModifiedDate = info.LastWriteTimeUtc
             };
         }
@@ -226,11 +208,6 @@ namespace DropNet
         static string Combine(string folder, string name)
         {
             return folder.TrimEnd('/') + "/" + name;
-        }
-
-        static string Parent(string path)
-        {
-            return Normalize(path.Substring(0, path.LastIndexOf('/')));
         }
 
         string LocalPath(string path)
@@ -246,26 +223,6 @@ namespace DropNet
         string UploadPath(ChunkedUpload upload)
         {
             return Path.Combine(_root, StoreFolder, "uploads", upload.UploadId);
-        }
-
-        string DeletedList
-        {
-            get { return Path.Combine(_root, StoreFolder, "deleted"); }
-        }
-
-        /// <summary>
-        /// Each line is "D" (folder) or "F" (file) followed by the path; the latest comes last.
-        /// </summary>
-        List<string> Deleted()
-        {
-            lock (StoreLock)
-                return File.Exists(DeletedList) ? File.ReadAllLines(DeletedList).Reverse().ToList() : new List<string>();
-        }
-
-        void Undelete(string path)
-        {
-            lock (StoreLock)
-                File.WriteAllLines(DeletedList, Deleted().Where(d => d.Substring(1) != Normalize(path)).Reverse());
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the DropNet client library's exceptions (DropNet.Exceptions; not served).
 using System;
-using System.Net;
 using RestSharp;
 
 namespace DropNet.Exceptions
@@ -13,13 +12,13 @@ namespace DropNet.Exceptions
     }
 
     /// <summary>
-    /// A refused request; Response carries the status and the error message.
+    /// A refused request; Response carries the error message.
     /// </summary>
     public class DropboxRestException : DropboxException
     {
-        public DropboxRestException(HttpStatusCode status, string message) : base(message)
+        public DropboxRestException(string message) : base(message)
         {
-            Response = new RestResponse { StatusCode = status, ErrorMessage = message };
+            Response = new RestResponse { ErrorMessage = message };
         }
 
         public IRestResponse Response { get; private set; }

@@ -17,7 +17,6 @@ namespace DropNet.Models
         public string Path { get; set; }
         public bool Is_Dir { get; set; }
         public bool Is_Deleted { get; set; }
-        public long Bytes { get; set; }
         public DateTime ModifiedDate { get; set; }
         public List<MetaData> Contents { get; set; }
     }

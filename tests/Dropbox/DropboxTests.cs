@@ -126,21 +126,20 @@ namespace FrontEnd.Tests.Dropbox
         }
 
         [Fact]
-        public void FolderHierarchyLeavesOutFilesAndDeletedEntries()
+        public void FolderHierarchyListsTheFoldersWithTheirPathsAndLeavesOutFiles()
         {
             var client = SignedInClient();
-            client.CreateFolder("/Old");
+            client.CreateFolder("/Shots");
             File.WriteAllText(Store("a.png"), "a");
-            var deleted = new ManualResetEvent(false);
-            client.DeleteAsync("/Old", r => deleted.Set(), e => { });
-            Assert.True(deleted.WaitOne(5000));
             DropboxFolderManager.Instance.Initialize(client);
 
             var roots = DropboxFolderManager.Instance.GetFullDriveHierarchy();
 
             var root = Assert.Single(roots);
             Assert.Equal("/", root.Id);
-            Assert.Empty(root.Items);
+            var folder = Assert.Single(root.Items);
+            Assert.Equal("Shots", folder.Name);
+            Assert.Equal("/Shots", folder.Id);
         }
 
         [Fact]

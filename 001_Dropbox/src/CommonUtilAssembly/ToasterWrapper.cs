@@ -18,7 +18,11 @@ namespace CommonUtilAssembly
                 Text = title.Length < 64 ? title : title.Substring(0, 63),
                 Visible = true
             };
-            notifyIcon.BalloonTipClicked += (s, a) => onClick();
+            notifyIcon.BalloonTipClicked += (s, a) =>
+            {
+                notifyIcon.Dispose();
+                onClick();
+            };
             notifyIcon.BalloonTipClosed += (s, a) => notifyIcon.Dispose();
             notifyIcon.ShowBalloonTip(5000, title, message, ToolTipIcon.Info);
         }

@@ -30,11 +30,8 @@ namespace ObsaDex.Utilities
                 if (e.Url == _lastNavigating)
                     return;
                 // Reached through a redirect.
-                var args = new WebBrowserNavigatingEventArgs(e.Url, null);
                 _lastNavigating = e.Url;
-                OnNavigating(args);
-                if (args.Cancel)
-                    _browser.Stop();
+                OnNavigating(new WebBrowserNavigatingEventArgs(e.Url, null));
             };
         }
 

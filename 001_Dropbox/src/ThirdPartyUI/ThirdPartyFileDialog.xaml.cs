@@ -45,7 +45,7 @@ namespace ThirdPartyUI
             {
                 var roots = manager.GetFullDriveHierarchy();
                 FolderTree.ItemsSource = roots;
-                var selected = Flatten(roots).FirstOrDefault(f => f.Id == initialPath) ?? roots.FirstOrDefault();
+                var selected = Flatten(roots).FirstOrDefault(f => !f.IsLoadingPlaceholder && f.Id == initialPath) ?? roots.FirstOrDefault();
                 if (selected == null)
                     return;
                 for (var parent = selected.Parent; parent != null; parent = parent.Parent)

@@ -13,8 +13,7 @@ namespace ThirdPartyUI.ViewModels
         public enum FileType
         {
             None,
-            Folder,
-            File
+            Folder
         }
 
         private bool _isSelected;
