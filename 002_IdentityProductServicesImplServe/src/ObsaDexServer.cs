@@ -94,13 +94,12 @@ namespace Identity.Product.Services.Impl.ServerAccess
             var api = new ProfileApi(provider, Identity.Product.Services.Impl.ServerUri.MyAccount.Instance.GetServerUriFromSettings().AbsoluteUri);
             // A null or empty profile name falls back to the library's default profile name.
             var profileName = string.IsNullOrEmpty(profile.User.ProfileName) ? ProfileUserProfile.DefaultProfileName : profile.User.ProfileName;
-            var tcs = new TaskCompletionSource<UserProfile>();
             var task = api.GetProfileAsync(profile.Token.ObsaDexId, profileName);
             return task.ContinueWith(antecedentTask =>
             {
-                // A fault is logged as the aggregate exception and then as each inner exception.
-                // The returned task still completes normally, with an empty User. If the request
-                // was cancelled, reading Result throws, and the returned task faults.
+                            // A fault is logged as the aggregate exception and then as each inner exception.
+                // The returned task then faults with the request's exception. If the request
+                // was cancelled, reading Result throws, and the returned task faults too.
                 if (antecedentTask.IsFaulted)
                 {
                     Log.Exception(antecedentTask.Exception);
@@ -108,8 +107,7 @@ namespace Identity.Product.Services.Impl.ServerAccess
                     {
                         Log.Exception(x);
                     }
-                    tcs.TrySetException(antecedentTask.Exception.InnerExceptions);
-                    return new Model.User();
+                    throw antecedentTask.Exception.InnerException;
                 }
                 else
                 {
@@ -155,8 +153,8 @@ namespace Identity.Product.Services.Impl.ServerAccess
         {
             IOauth2AccessTokenProvider provider;
 
-            //Work around for testing
-            if (profile.User.DisplayName == "identity.common.testuser")
+            //Work around for testing: only a test user profile with no token of its own
+            if (profile.User.DisplayName == "identity.common.testuser" && string.IsNullOrEmpty(profile.Token.AccessToken))
             {
                 var config = OAuthObjectFactory.AccessTokenRequestConfig(_oauthCredentials);
                 provider = new ClientCredentialAccessTokenProvider(config);

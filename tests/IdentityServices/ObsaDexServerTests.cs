@@ -74,7 +74,7 @@ namespace FrontEnd.Tests.IdentityServices
         }
 
         [Fact]
-        public async Task UserProfileFillsMissingKeysWithEmptyStringsAndAFailureGivesAnEmptyUser()
+        public async Task UserProfileFillsMissingKeysWithEmptyStringsAndAFailureFaults()
         {
             var profile = await SignedInProfile();
             var cloudUser = _cloud.Users[0];
@@ -97,9 +97,7 @@ namespace FrontEnd.Tests.IdentityServices
             }
 
             profile.User.ProfileName = "no-such-profile";
-            var failed = await _server.GetUserAsync(profile);
-            Assert.Null(failed.DisplayName);
-            Assert.Null(failed.EmailAddress);
+            await Assert.ThrowsAsync<HttpRequestException>(() => _server.GetUserAsync(profile));
         }
 
         [Fact]
@@ -114,12 +112,15 @@ namespace FrontEnd.Tests.IdentityServices
         }
 
         [Fact]
-        public void TestUserGetsAClientSignInTokenThatIsNotActivated()
+        public async Task TestUserGetsAClientSignInTokenThatIsNotActivatedButASignedInUserOfThatNameGetsHisOwn()
         {
             var profile = new UserProfile { Token = new Token(), User = new User { DisplayName = "identity.common.testuser" } };
             var full = _server.GetFullAccessTokenFromSignInToken(_server.GetSignInToken(profile));
             Assert.Null(full.ObsaDexId);
             Assert.False(full.IsActivated);
+
+            profile.Token = (await SignedInProfile()).Token;
+            Assert.Equal(profile.Token.ObsaDexId, _server.GetFullAccessTokenFromSignInToken(_server.GetSignInToken(profile)).ObsaDexId);
         }
     }
 }
