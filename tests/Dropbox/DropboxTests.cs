@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Threading;
@@ -178,6 +179,13 @@ namespace FrontEnd.Tests.Dropbox
             Assert.False(PreferencesManager.Preferences.FirstRun);
             Assert.Equal("/ObsaDex", PreferencesManager.Preferences.UploadFolderPath);
             Assert.True(PreferencesManager.Preferences.CurrentUserHasLoggedInBefore);
+
+            // Background work runs in the add-in's UI culture, not a fixed one.
+            CultureInfo culture = null;
+            var done = new ManualResetEvent(false);
+            AsyncHelper.Invoke(() => { culture = Thread.CurrentThread.CurrentUICulture; done.Set(); });
+            Assert.True(done.WaitOne(5000));
+            Assert.Equal(CultureInfo.CurrentUICulture, culture);
         }
 
         [Fact]

@@ -6,9 +6,15 @@ namespace Dropbox
 {
     public static class AsyncHelper
     {
+        /// <summary>
+        /// The UI culture of the thread that first uses the add-in: the host's UI thread, in
+        /// InitializeComponent.
+        /// </summary>
+        private static readonly CultureInfo UICulture = Thread.CurrentThread.CurrentUICulture;
+
         public static void SetThreadCultureInfo()
         {
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
+            Thread.CurrentThread.CurrentUICulture = UICulture;
         }
 
         public static void Invoke(Action action)

@@ -170,6 +170,7 @@ namespace Dropbox
                 userInfo = client.AccountInfo();
             }))
             {
+                DeleteConditionally(isImage, filePath);
                 MessageBox.Show(Properties.Resources.ErrorDropboxCommunicatingBody, Properties.Resources.ErrorDropboxCommunicatingHeader, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }

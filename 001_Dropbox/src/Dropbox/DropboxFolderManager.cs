@@ -161,10 +161,11 @@ namespace Dropbox
                     // keeps the user's current choice.
                     if (!prefs.CurrentUserHasLoggedInBefore)      // don't automatically create a new ObsaDex folder if the user just logged in
                     {
-                        RequestManager.DoRequest(() =>
+                        if (!RequestManager.DoRequest(() =>
                         {
                             prefs.UploadFolderPath = _client.CreateFolder("/" + CDropbox.ObsaDexFolderName).Path;
-                        });
+                        }))
+                            return false;
                     }
                     else
                         return false;
@@ -174,10 +175,11 @@ namespace Dropbox
             {
                 if (!prefs.CurrentUserHasLoggedInBefore) // don't automatically create a new ObsaDex folder if the user just logged in & there's no ObsaDex folder
                 {
-                    RequestManager.DoRequest(() =>
+                    if (!RequestManager.DoRequest(() =>
                     {
                         prefs.UploadFolderPath = _client.CreateFolder("/" + CDropbox.ObsaDexFolderName).Path;
-                    });
+                    }))
+                        return false;
                 }
                 else
                     return false;

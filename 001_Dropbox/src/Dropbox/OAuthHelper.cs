@@ -62,7 +62,7 @@ namespace Dropbox
                 request.AddParameter("oauth_token", _client.UserLogin.Token);
                 request.AddParameter("oauth_callback", CallbackUrl);
                 // The URL is built by hand so that the locale parameter can be set.
-                request.AddParameter("locale", "de");
+                request.AddParameter("locale", System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
 
                 var client = new RestClient(ApiBaseUrl);
                 authUrl = client.BuildUri(request).ToString();

@@ -145,6 +145,7 @@ namespace Dropbox
         static string _captureLink;
         bool _isVideo;
         bool _uploadCanceled;
+        bool _uploadCommitted;
         DropNetClient _client;
         string _fullPath;
         public UploaderReturn Result { get; private set; }
@@ -183,8 +184,7 @@ namespace Dropbox
                 // the user declines to pick one.
                 CDropbox.DeleteConditionally(!_isVideo, _filePath);
                 FinishAsync(true);
-                if (_progressBar != null)
-                    _progressBar.Close();
+                FinishOutputProgress(false);
                 Result = UploaderReturn.Done;
                 return;
             }
@@ -201,8 +201,7 @@ namespace Dropbox
             {
                 CDropbox.DeleteConditionally(Result == UploaderReturn.Done && !_isVideo, _filePath);
                 FinishAsync(true);
-                if (_progressBar != null)
-                    _progressBar.Close();
+                FinishOutputProgress(false);
                 return;
             }
 
@@ -331,12 +330,15 @@ namespace Dropbox
 
         void _worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            // The size is read before the file is opened, so a failure here leaves no stream open.
+            // An empty file skips the loop, so nothing is started or committed, and is reported as
+            // an error.
+            int fileSize = File.ReadAllBytes(_filePath).Length;
+            if (fileSize == 0)
+                e.Result = Resources.ErrorGeneral;
             var inf = new System.IO.FileStream(_filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             var reader = new System.IO.BinaryReader(inf);
             var isFirstIteration = true;
-
-            // An empty file skips the loop, so nothing is started or committed.
-            int fileSize = File.ReadAllBytes(_filePath).Length;
             var uploadProgress = 0;
             // Chunk size is 1 MiB.
             var chunkSize = 1048576;
@@ -375,6 +377,7 @@ namespace Dropbox
                         // The commit overwrites any existing file at the path. A short share link
                         // is then requested for it.
                         _client.CommitChunkedUpload(upload, _fullPath, true);
+                        _uploadCommitted = true;
                         ShareResponse response = _client.GetShare(_fullPath, shortUrl: true);
                         _captureLink = response.Url;
                     }
@@ -422,8 +425,13 @@ namespace Dropbox
             }
             else
             {
-                // A canceled upload asks the service to delete the remote path.
-                _client.DeleteAsync(_fullPath, MeasureCompleted, MeasureError);
+                // A canceled upload closes the hidden progress window. Only a committed upload asks
+                // the service to delete the remote path; before the commit, an existing file there
+                // is still the user's.
+                if (_progressBar != null)
+                    _progressBar.Close();
+                if (_uploadCommitted)
+                    _client.DeleteAsync(_fullPath, MeasureCompleted, MeasureError);
             }
 
             // The local capture is deleted in every outcome unless it is a video.
