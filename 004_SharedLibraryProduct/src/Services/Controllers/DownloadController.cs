@@ -109,9 +109,19 @@ namespace SharedLibrary.Product.Services.Controllers
                     progressWindow.Show();
                 }
 
-                // If StartDownload throws, _isDownloading stays true and the window stays open,
-                // since nothing here resets them.
-                StartDownload();
+                // If StartDownload throws, the instance is made free again, the window closed and
+                // the client released before the failure is passed on.
+                try
+                {
+                    StartDownload();
+                }
+                catch (Exception)
+                {
+                    _isDownloading = false;
+                    _progressWindowVm.CloseWindow();
+                    _webClient.Dispose();
+                    throw;
+                }
             }
 
             // Runs outside the lock so subclass code cannot deadlock against _lock.

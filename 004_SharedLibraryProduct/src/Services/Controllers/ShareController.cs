@@ -347,9 +347,9 @@ namespace SharedLibrary.Product.Services.Controllers
                 {
                     // Goes through the no-dialog overload, which checks the busy state again and
                     // checks disk space. If space is short, it shows a message and returns without
-                    // uploading, yet this method still returns true.
+                    // uploading, so true only when the upload has started.
                     this.ShareFileToLocation(fileToShare, this._shareLocationWindowVm.UploadLocation, productCallback);
-                    result = true;
+                    result = this.IsUploading();
                 }
             }
             catch (ServicesProviderException exception)
@@ -407,7 +407,7 @@ namespace SharedLibrary.Product.Services.Controllers
                 if (this._shareLocationWindowVm.UploadLocation != null)
                 {
                     this.ShareFileToLocation(fileToShare, this._shareLocationWindowVm.UploadLocation, productCallback);
-                    result = true;
+                    result = this.IsUploading();
                 }
             }
             catch (ServicesProviderException exception)

@@ -190,16 +190,15 @@ namespace SharedLibrary.Product.Services.Controllers
             var postfix = Path.ChangeExtension(Path.GetRandomFileName(), Path.GetExtension(_uploadLocation.TargetFileName));
             var preparedFile = Path.Combine(Path.GetTempPath(), postfix);
             // A temp copy under the target's extension is uploaded, so the source can change while
-            // the upload runs; the copy is not deleted here.
+            // the upload runs; the copy is deleted once the upload task has ended.
             File.Copy(fileToUpload, preparedFile, true);
 
             var storageUploadWork = new BackgroundWorker();
             // The worker only blocks on the upload task so that completion can be posted back to
             // the UI dispatcher.
-            storageUploadWork.DoWork += (s, e) => WaitOnFileTask();
+            storageUploadWork.DoWork += (s, e) => { WaitOnFileTask(); File.Delete(preparedFile); };
             storageUploadWork.RunWorkerCompleted += (s, e) => _uiDispatcher.BeginInvoke(new Action(StorageUploadWorkCompleted));
-            // The handler is added on each upload and never removed, so reusing a client across
-            // uploads stacks handlers.
+            // The handler is added on each upload and removed when the storage upload completes.
             _libraryClient.OnStorageUploadProgressChanged += StorageUploadProgressChanged;
             _tscFileTask = _libraryClient.UploadFileToStorageAsync(preparedFile, _uploadLocation.TargetFileName, true, _cancellationTokenSource.Token);
             storageUploadWork.RunWorkerAsync();
@@ -231,6 +230,7 @@ namespace SharedLibrary.Product.Services.Controllers
 
         private void StorageUploadWorkCompleted()
         {
+            _libraryClient.OnStorageUploadProgressChanged -= StorageUploadProgressChanged;
             lock (_lock)
             {
                 // Cancel is disabled before the task state is read, so no cancel can arrive
@@ -261,7 +261,8 @@ namespace SharedLibrary.Product.Services.Controllers
                     _isUploading = false;
                     _progressWindowVm.CloseWindow();
                 }
-                HandleException(_tscFileTask.Exception);
+                // A task that ended without a file and without a fault is shown as a failed upload.
+                HandleException((Exception)_tscFileTask.Exception ?? new UploadFailedException(UI.Resources.Resources.UploadFailedErrorMessage));
                 OnUploadCanceled(targetFileName);
                 return;
             }

@@ -185,11 +185,13 @@ namespace SharedLibrary.Product.UI.ViewModels
 		public void ResetAuthCredentialsDestinationControlVm()
 		{
 			_updateAuthCredentialsDestinationControlVm = null;
+			OnPropertyChanged("DestinationControlVm");
 		}
 
 		private void HandleUpdateAuthCredentials(Uri redirectUri)
 		{
 			_updateAuthCredentialsDestinationControlVm = new UpdateAuthCredentialsDestinationControlVm(redirectUri, _destination.AccountName, _servicesProvider.GetSignInToken());
+			OnPropertyChanged("DestinationControlVm");
 			// The handler reads the field when it fires, so a later
 			// SetAuthCredentialsDestinationControlVm still takes effect.
 			_updateAuthCredentialsDestinationControlVm.OnCredentialsUpdated += (sender, args) =>
