@@ -97,7 +97,7 @@ namespace Identity.Product.Services.Impl.ServerAccess
             var task = api.GetProfileAsync(profile.Token.ObsaDexId, profileName);
             return task.ContinueWith(antecedentTask =>
             {
-                            // A fault is logged as the aggregate exception and then as each inner exception.
+                // A fault is logged as the aggregate exception and then as each inner exception.
                 // The returned task then faults with the request's exception. If the request
                 // was cancelled, reading Result throws, and the returned task faults too.
                 if (antecedentTask.IsFaulted)
